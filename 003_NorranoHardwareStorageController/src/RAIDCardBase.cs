@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Norrano.Hardware.Storage.Controller.RAID.EnvironmentController;
 using Norrano.Hardware.Storage.Controller.RAID.IO;
-using Norrano.Hardware.Storage.Controller.RAID.Device.Abstractions;
 
 namespace Norrano.Hardware.Storage.Controller.RAID
 {

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Management;
 
-using Norrano.Hardware.Storage.Controller.RAID.Device;
-using Norrano.Hardware.Storage.Controller.RAID.Device.Resources;
 using Norrano.Hardware.Storage.Controller.RAID.EnvironmentController;
+using Norrano.Hardware.Storage.Controller.RAID.IO;
 using Norrano.Hardware.Storage.Controller.RAID.SoftwareBase;
 using Norrano.Hardware.Storage.Controller.RAID.HardwareBase;
 using Norrano.Hardware.Storage.Controller.RAID.Rules;
-using Norrano.Hardware.Storage.Controller.RAID.Devices;
 
 using Norrano.ComputerSystemHardware.PCI;
 using Norrano.ComputerSystemHardware.PCI.MassStorage;

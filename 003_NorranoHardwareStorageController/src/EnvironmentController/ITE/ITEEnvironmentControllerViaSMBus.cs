@@ -535,7 +535,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
             }
 
             // Switch bus channel for environment controller IC
-            newChannelSelecingValue = BusSelectingChannelTypes.SMBusBaseAddress;
+            newChannelSelecingValue = BusSelectingChannelTypes.PCIeRegion;
             bRet = m_busSwitchManager.Write(newChannelSelecingValue);
 
             return bRet;

@@ -1,16 +1,25 @@
 using System;
+using System.IO;
 using log4net;
+using log4net.Config;
 
 namespace Norrano.Hardware.Storage.Controller.RAID.Metadata.Log
 {
     /// <summary>
-    /// The logger is looked up by this name, so the log4net configuration must define a logger with
-    /// the same name for any output to appear.
+    /// The logger's name is also the name of the log4net configuration file beside the program,
+    /// which is read once before the first line is written.
     /// </summary>
     public class LogHelper
     {
         public static readonly ILog loginfo = LogManager.GetLogger(
             "log4net-SELTEVIAStorageManager.xml");
+
+        static LogHelper()
+        {
+            XmlConfigurator.Configure(
+                LogManager.GetRepository(typeof(LogHelper).Assembly),
+                new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, loginfo.Logger.Name)));
+        }
 
         public static void WriteLog(
             string info)
