@@ -966,7 +966,7 @@ namespace MelleMex
             }
             else
             {
-                pCurrentConfigPreferences.PCIeSummaryFlag = APPBrowsableStates.Hide;
+                pCurrentConfigPreferences.PCIeSummaryFlag = APPBrowsableStates.Never;
             }
         }
 
@@ -1019,7 +1019,7 @@ namespace MelleMex
             }
             else
             {
-                pCurrentAPPMainPreferences.Config.PCIeSummaryFlag = APPBrowsableStates.Hide;
+                pCurrentAPPMainPreferences.Config.PCIeSummaryFlag = APPBrowsableStates.Never;
                 pCurrentAPPMainPreferences.Status.Interval = 3000.0d;
             }
         }
@@ -1035,7 +1035,7 @@ namespace MelleMex
             #region validate preferences
 
             appMainPreferencesToWrite = new APPMainPreferences();
-            appMainPreferencesToWrite.Config.PCIeSummaryFlag = APPBrowsableStates.Show;
+            appMainPreferencesToWrite.Config.PCIeSummaryFlag = APPBrowsableStates.Always;
             // Three seconds converted to milliseconds gives 3000, matching the default interval.
             appMainPreferencesToWrite.Status.Interval = TimeSpan.FromSeconds(3.0d).TotalMilliseconds;
 
@@ -1062,7 +1062,8 @@ namespace MelleMex
 
         /// <summary>
         /// Defaults to Orange, black theme and the Others product type, and returns them unchanged;
-        /// the skin manager is only created here.
+        /// the skin manager is created here, and its changes reach the window through the two
+        /// handlers.
         /// </summary>
         private void InitAccentColorChangedEventHandler(out GuiAccentColors pAccentColor, out AppThemeTypes pAppTheme, out MotherboardProductTypes pMotherboardProductType)
         {
@@ -1077,6 +1078,8 @@ namespace MelleMex
                 if (m_themeManager == null)
                 {
                     m_themeManager = new GuiSkinInfo();
+                    m_themeManager.AccentColorChanged += HandleAccentColorChanged;
+                    m_themeManager.AppThemeChanged += HandleGuiAppThemeChanged;
                 }
 
                 #endregion

@@ -77,6 +77,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID
     /// </summary>
     public enum RAIDProductTypes
     {
+        Undefined = -1,
         Standard = 0,
         Gaming,
         Overclock,

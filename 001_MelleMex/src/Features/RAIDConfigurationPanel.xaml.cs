@@ -8,8 +8,6 @@ using Norrano.Hardware.Storage.Controller.RAID;
 using Norrano.Hardware.Storage.Controller.RAID.Workers;
 using Norrano.Hardware.Storage.Controller.RAID.Metadata.WinApp;
 using Norrano.Hardware.Storage.Controller.RAID.EnvironmentController;
-using Norrano.Hardware.Storage.Controller.PCI;
-using Norrano.Hardware.Storage.Controller.PCI.Metadata;
 using Norrano.Hardware.Storage.Controller;
 
 using MahApps.Metro.Controls.Dialogs;
@@ -43,7 +41,7 @@ namespace MelleMex.Features
             this.HasLoaded = false;
             
             this.UserControlPreferences = new UCConfigPreferences();
-            this.UserControlPreferences.PCIeSummaryFlag = APPBrowsableStates.Hide;
+            this.UserControlPreferences.PCIeSummaryFlag = APPBrowsableStates.Never;
 
             this.m_raidCardObjectLocker = new object();
             this.m_raidCardManager = null;
@@ -140,7 +138,7 @@ namespace MelleMex.Features
                     // 至少需兩碟
                     this.createRAID0Button.IsEnabled = false;
                 }
-                else if (true == targetRAIDCard.Features.HasFlag(RAIDCardFeatureTypes.SupportDeviceIntegration))
+                else if (true == targetRAIDCard.Features.HasFlag(RAIDCardFeatureTypes.Configuration))
                 {
                     this.createRAID0Button.IsEnabled = true;
                 }
@@ -235,15 +233,15 @@ namespace MelleMex.Features
 
                 switch (this.UserControlPreferences.PCIeSummaryFlag)
                 {
-                    case APPBrowsableStates.Browsable:
+                    case APPBrowsableStates.Always:
                     // The PCIe line is visible in both browsable states. Hide, and any unknown
                     // value, collapse it so that it takes no space.
-                    case APPBrowsableStates.BrowsableButEditable:
+                    case APPBrowsableStates.Advanced:
                         {
                             this.pcieInfoTextBlock.Visibility = Visibility.Visible;
                         }
                         break;
-                    case APPBrowsableStates.Hide:
+                    case APPBrowsableStates.Never:
                     default:
                         {
                             this.pcieInfoTextBlock.Visibility = Visibility.Collapsed;
@@ -416,7 +414,7 @@ namespace MelleMex.Features
 
                 // RAID0 is started only after an explicit affirmative answer. Cancel, or a
                 // dismissed dialog, leaves the drives untouched.
-                this.StartCreateArrayBackgroundWorker(RAIDLevels.RecoveryGroup_RAID0);
+                this.StartCreateArrayBackgroundWorker(RAIDLevels.Stripe);
             }
             else
             {

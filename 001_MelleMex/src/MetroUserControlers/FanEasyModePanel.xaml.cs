@@ -1,6 +1,7 @@
 #region Using Directives
 
 using Norrano.Hardware.Storage.Controller.RAID;
+using EnvironmentController = Norrano.Hardware.Storage.Controller.RAID.EnvironmentController;
 
 using System;
 using System.Windows;
@@ -76,7 +77,7 @@ namespace MelleMex.MetroUserControlers
         /// from code can check a button and so also raises SelectionChanged.
         /// </summary>
         public static readonly DependencyProperty ModeProperty = DependencyProperty.Register("Mode", typeof(EnvironmentController.RAIDFanProfileTypes), typeof(FanEasyModePanel),
-            new UIPropertyMetadata(EnvironmentController.RAIDFanProfileTypes.RAID_DEFAULT_FAN_PROFILE, new PropertyChangedCallback(OnModeChanged)));
+            new UIPropertyMetadata(EnvironmentController.RAIDFanProfileTypes.None, new PropertyChangedCallback(OnModeChanged)));
 
         public static readonly DependencyProperty SilentTextProperty = DependencyProperty.Register("SilentText", typeof(string), typeof(FanEasyModePanel),
             new UIPropertyMetadata("Silent"));
@@ -177,9 +178,9 @@ namespace MelleMex.MetroUserControlers
         /// </summary>
         private void HandleOnModeChanged(EnvironmentController.RAIDFanProfileTypes newFanProfile)
         {
-            this.silentModeToggleButton.IsChecked = newFanProfile == EnvironmentController.RAIDFanProfileTypes.RAID_SILENT_FAN_PROFILE;
-            this.balanceModeToggleButton.IsChecked = newFanProfile == EnvironmentController.RAIDFanProfileTypes.RAID_BALANCED_FAN_PROFILE;
-            this.performanceModeToggleButton.IsChecked = newFanProfile == EnvironmentController.RAIDFanProfileTypes.RAID_PERFORMANCE_FAN_PROFILE;
+            this.silentModeToggleButton.IsChecked = newFanProfile == EnvironmentController.RAIDFanProfileTypes.Silent;
+            this.balanceModeToggleButton.IsChecked = newFanProfile == EnvironmentController.RAIDFanProfileTypes.Balanced;
+            this.performanceModeToggleButton.IsChecked = newFanProfile == EnvironmentController.RAIDFanProfileTypes.Performance;
 
         }
         #endregion

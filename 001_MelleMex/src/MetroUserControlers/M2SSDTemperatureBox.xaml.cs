@@ -4,6 +4,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Norrano.Hardware.Storage.Controller.RAID;
+using EnvironmentController = Norrano.Hardware.Storage.Controller.RAID.EnvironmentController;
 
 namespace MelleMex.MetroUserControlers
 {
@@ -58,9 +59,9 @@ namespace MelleMex.MetroUserControlers
 
                 // The sensor type is set only when it differs, which avoids reassigning the same
                 // value.
-                if (ssdSensorValueBox.SensorType != EnvironmentController.RAIDSensorTypes.M2SSDTemperature)
+                if (ssdSensorValueBox.SensorType != EnvironmentController.RAIDSensorTypes.Temperature)
                 {
-                    ssdSensorValueBox.SensorType = EnvironmentController.RAIDSensorTypes.M2SSDTemperature;
+                    ssdSensorValueBox.SensorType = EnvironmentController.RAIDSensorTypes.Temperature;
                 }
             }
             else
@@ -69,9 +70,9 @@ namespace MelleMex.MetroUserControlers
                 // Both readouts share one grey brush instance.
                 ssdSensorValueBox.Foreground = pcbSensorValueBox.Foreground;
 
-                if (ssdSensorValueBox.SensorType != EnvironmentController.RAIDSensorTypes.Unknown)
+                if (ssdSensorValueBox.SensorType != EnvironmentController.RAIDSensorTypes.None)
                 {
-                    ssdSensorValueBox.SensorType = EnvironmentController.RAIDSensorTypes.Unknown;
+                    ssdSensorValueBox.SensorType = EnvironmentController.RAIDSensorTypes.None;
                 }
             }
         }

@@ -7,6 +7,20 @@ using Norrano.Hardware.Storage.Controller.RAID;
 namespace MelleMex.MetroUserControlers
 {
 	/// <summary>
+	/// Carries the chosen feature with FeatureButtonClick.
+	/// </summary>
+	public class RAIDCardFeatureButtonClickRoutedEventArgs : RoutedEventArgs
+	{
+		public RAIDCardFeatureTypes NewFeatureFlag { get; private set; }
+
+		public RAIDCardFeatureButtonClickRoutedEventArgs(RoutedEvent routedEvent, RAIDCardFeatureTypes newFeatureFlag)
+			: base(routedEvent)
+		{
+			NewFeatureFlag = newFeatureFlag;
+		}
+	}
+
+	/// <summary>
 	/// RAIDCardFeatureMenuBar.xaml 的互動邏輯
 	/// </summary>
 	public partial class RAIDCardFeatureMenuBar : System.Windows.Controls.UserControl
@@ -31,7 +45,7 @@ namespace MelleMex.MetroUserControlers
 			DependencyProperty.Register("FeatureFlag",
 										typeof(RAIDCardFeatureTypes),
 										typeof(RAIDCardFeatureMenuBar),
-										new UIPropertyMetadata(RAIDCardFeatureTypes.NONE,
+										new UIPropertyMetadata(RAIDCardFeatureTypes.None,
 															   new PropertyChangedCallback(RAIDCardFeatureMenuBar.OnFeatureFlagChanged)));
 
 		public RAIDCardFeatureTypes FeatureFlag
@@ -44,7 +58,7 @@ namespace MelleMex.MetroUserControlers
 			DependencyProperty.Register("FeatureSelection",
 										typeof(RAIDCardFeatureTypes),
 										typeof(RAIDCardFeatureMenuBar),
-										new UIPropertyMetadata(RAIDCardFeatureTypes.NONE,
+										new UIPropertyMetadata(RAIDCardFeatureTypes.None,
 															   new PropertyChangedCallback(RAIDCardFeatureMenuBar.OnFeatureSelectionChanged)));
 
 		public RAIDCardFeatureTypes FeatureSelection
@@ -179,7 +193,7 @@ namespace MelleMex.MetroUserControlers
 												 DependencyPropertyChangedEventArgs args)
 		{
 			RAIDCardFeatureMenuBar ownerUCDrive = null;
-			RAIDCardFeatureTypes newFeatureFlag = RAIDCardFeatureTypes.NONE;
+			RAIDCardFeatureTypes newFeatureFlag = RAIDCardFeatureTypes.None;
 
 			ownerUCDrive = obj as RAIDCardFeatureMenuBar;
 			if (ownerUCDrive == null)
@@ -189,7 +203,7 @@ namespace MelleMex.MetroUserControlers
 
 			// NONE is ignored, so setting FeatureFlag back to NONE leaves the buttons' enabled
 			// states as they were.
-			if (newFeatureFlag == RAIDCardFeatureTypes.NONE)
+			if (newFeatureFlag == RAIDCardFeatureTypes.None)
 			{	return;		}
 
 			ownerUCDrive.HandleOnFeatureFlagChanged(newFeatureFlag);
@@ -199,7 +213,7 @@ namespace MelleMex.MetroUserControlers
 													  DependencyPropertyChangedEventArgs args)
 		{
 			RAIDCardFeatureMenuBar ownerUCDrive = null;
-			RAIDCardFeatureTypes newFeatureFlag = RAIDCardFeatureTypes.NONE;
+			RAIDCardFeatureTypes newFeatureFlag = RAIDCardFeatureTypes.None;
 
 			ownerUCDrive = obj as RAIDCardFeatureMenuBar;
 			if (ownerUCDrive == null)
@@ -208,7 +222,7 @@ namespace MelleMex.MetroUserControlers
 			newFeatureFlag = (RAIDCardFeatureTypes)args.NewValue;
 
 			// NONE is ignored, so the buttons and the event only follow a real feature value.
-			if (newFeatureFlag == RAIDCardFeatureTypes.NONE)
+			if (newFeatureFlag == RAIDCardFeatureTypes.None)
 			{	return;		}
 
 			ownerUCDrive.HandleOnFeatureSelectionChanged(newFeatureFlag);

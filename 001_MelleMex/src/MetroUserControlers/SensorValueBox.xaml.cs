@@ -41,7 +41,7 @@ namespace MelleMex.MetroUserControlers
 			DependencyProperty.Register("SensorType",
 											typeof(RAIDSensorTypes),
 											typeof(SensorValueBox),
-											new UIPropertyMetadata(RAIDSensorTypes.TEMPERATURE,
+											new UIPropertyMetadata(RAIDSensorTypes.Temperature,
 																   new PropertyChangedCallback(SensorValueBox.OnSensorTypeChanged)));
 
 		public RAIDSensorTypes SensorType
@@ -85,7 +85,7 @@ namespace MelleMex.MetroUserControlers
 				default:
 				break;
 
-				case RAIDSensorTypes.TEMPERATURE:
+				case RAIDSensorTypes.Temperature:
 				if (IsMetric)
 				{
 					result = newValue;
@@ -100,7 +100,7 @@ namespace MelleMex.MetroUserControlers
 				}
 				break;
 
-				case RAIDSensorTypes.CONTROLLER_FAN:
+				case RAIDSensorTypes.Fan:
 				result = newValue;
 				this.valueTextBox.Text = String.Format("{0:0}", result);
 				break;
@@ -114,11 +114,11 @@ namespace MelleMex.MetroUserControlers
 				default:
 				break;
 
-				case RAIDSensorTypes.TEMPERATURE:
+				case RAIDSensorTypes.Temperature:
 				Unit = IsMetric ? "℃" : "℉";
 				break;
 
-				case RAIDSensorTypes.CONTROLLER_FAN:
+				case RAIDSensorTypes.Fan:
 				Unit = "RPM";
 				break;
 			}
@@ -131,9 +131,9 @@ namespace MelleMex.MetroUserControlers
 		{
 			switch (SensorType)
 			{
-				case RAIDSensorTypes.TEMPERATURE: Unit = newValue ? "℃" : "℉"; break;
+				case RAIDSensorTypes.Temperature: Unit = newValue ? "℃" : "℉"; break;
 
-				case RAIDSensorTypes.CONTROLLER_FAN: Unit = "RPM"; break;
+				case RAIDSensorTypes.Fan: Unit = "RPM"; break;
 			}
 
 			// Goes straight to HandleOnValueChanged, so a negative Value is shown here even though
@@ -162,7 +162,7 @@ namespace MelleMex.MetroUserControlers
 		private static void OnSensorTypeChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
 			SensorValueBox ownerBox = null;
-			RAIDSensorTypes newValue = RAIDSensorTypes.NONE;
+			RAIDSensorTypes newValue = RAIDSensorTypes.None;
 
 			ownerBox = obj as SensorValueBox;
 			if (ownerBox == null)
