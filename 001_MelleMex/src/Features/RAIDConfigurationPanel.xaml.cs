@@ -234,7 +234,7 @@ namespace MelleMex.Features
                 switch (this.UserControlPreferences.PCIeSummaryFlag)
                 {
                     case APPBrowsableStates.Always:
-                    // The PCIe line is visible in both browsable states. Hide, and any unknown
+                    // The PCIe line is visible in both browsable states. Never, and any unknown
                     // value, collapse it so that it takes no space.
                     case APPBrowsableStates.Advanced:
                         {

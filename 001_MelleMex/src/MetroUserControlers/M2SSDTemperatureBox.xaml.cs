@@ -48,7 +48,7 @@ namespace MelleMex.MetroUserControlers
         /// <summary>
         /// Plugged in: both readouts take this control's own foreground, and the drive sensor reads
         /// M.2 SSD temperature. Empty: both readouts turn grey and the drive sensor type becomes
-        /// Unknown.
+        /// None.
         /// </summary>
         private void HandleOnIsPlugInChanged(Boolean bIsPlugIn)
         {

@@ -201,7 +201,7 @@ namespace MelleMex.MetroUserControlers
 
 			newFeatureFlag = (RAIDCardFeatureTypes)args.NewValue;
 
-			// NONE is ignored, so setting FeatureFlag back to NONE leaves the buttons' enabled
+			// None is ignored, so setting FeatureFlag back to None leaves the buttons' enabled
 			// states as they were.
 			if (newFeatureFlag == RAIDCardFeatureTypes.None)
 			{	return;		}
@@ -221,7 +221,7 @@ namespace MelleMex.MetroUserControlers
 
 			newFeatureFlag = (RAIDCardFeatureTypes)args.NewValue;
 
-			// NONE is ignored, so the buttons and the event only follow a real feature value.
+			// None is ignored, so the buttons and the event only follow a real feature value.
 			if (newFeatureFlag == RAIDCardFeatureTypes.None)
 			{	return;		}
 
