@@ -155,7 +155,6 @@ namespace MahApps.Metro.Controls.Dialogs
     {
         Theme = 0,
         Accented,
-        Inverted,
     }
 
     public enum MessageDialogStyle
@@ -194,11 +193,6 @@ namespace MahApps.Metro.Controls.Dialogs
 
     public class BaseMetroDialog : ContentControl
     {
-        public BaseMetroDialog()
-            : this(null, null)
-        {
-        }
-
         public BaseMetroDialog(MetroWindow owningWindow, MetroDialogSettings settings)
         {
             DialogSettings = settings ?? owningWindow?.MetroDialogOptions ?? new MetroDialogSettings();

@@ -28,7 +28,6 @@ namespace Norrano.ComputerSystemHardware.PCI.BusProtocol.I2C
     {
         SevenBit = 0,
         _7 = SevenBit,
-        TenBit,
     }
 
     public enum I2CTransferStatus

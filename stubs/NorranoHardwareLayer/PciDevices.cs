@@ -11,10 +11,6 @@ namespace Norrano.ComputerSystemHardware.PCI
     public class PCIAddress
     {
         public uint Bus { get; set; }
-
-        public uint Device { get; set; }
-
-        public uint Function { get; set; }
     }
 
     public class PCIDeviceProperty
