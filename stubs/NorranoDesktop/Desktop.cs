@@ -326,7 +326,6 @@ namespace Norrano.MultiLanguage
                 languageCode = DEFAULT_LANGUAGE;
             }
 
-            provider.IsAsynchronous = false;
             provider.Document = document;
             provider.XPath = LanguagePath(languageCode);
             return true;
