@@ -553,7 +553,13 @@ namespace MelleMex
             }
 
             #endregion
+
+            #region firmware version
+
+            ShowFirmwareVersion(raidCardSelectionChangedRoutedEventArgs.NewSelection);
             
+            #endregion
+
             #region feature type
 
             ucNavigationFeatureMenuBar.FeatureFlag = newAppFeatureFlags;
@@ -586,12 +592,6 @@ namespace MelleMex
                 ucNavigationFeatureMenuBar.FeatureSelection = RAIDCardFeatureTypes.None;
             }
 
-            #endregion
-
-            #region firmware version
-
-            ShowFirmwareVersion(raidCardSelectionChangedRoutedEventArgs.NewSelection);
-            
             #endregion
         }
         
