@@ -105,7 +105,8 @@ namespace MahApps.Metro.Controls
     using MahApps.Metro.Controls.Dialogs;
 
     /// <summary>
-    /// A window whose border glows in GlowBrush while active and in NonActiveGlowBrush otherwise.
+    /// A window in the theme's WhiteBrush (background) and BlackBrush (text), whose border glows in
+    /// GlowBrush while active and in NonActiveGlowBrush otherwise.
     /// </summary>
     public class MetroWindow : Window
     {
@@ -118,6 +119,8 @@ namespace MahApps.Metro.Controls
         public MetroWindow()
         {
             MetroDialogOptions = new MetroDialogSettings();
+            SetResourceReference(BackgroundProperty, "WhiteBrush");
+            SetResourceReference(ForegroundProperty, "BlackBrush");
             Activated += (sender, e) => ShowGlow();
             Deactivated += (sender, e) => ShowGlow();
         }
