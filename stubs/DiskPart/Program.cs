@@ -23,7 +23,7 @@ internal static class Program
 
         foreach (string line in File.ReadAllLines(args[1]).Select(l => l.Trim().ToLowerInvariant()).Where(l => l.Length > 0))
         {
-            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
             if (words.Length == 3 && words[0] == "select" && words[1] == "disk")
             {
