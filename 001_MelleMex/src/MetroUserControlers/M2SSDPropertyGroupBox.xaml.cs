@@ -85,14 +85,10 @@ namespace MelleMex.MetroUserControlers
                 if (targetM2SSDPropertyBox != null)
                 {
                     targetM2SSDPropertyBox.IsPlugIn = bIsPlugIn;
-                    // Model and capacity are written only for a filled slot, so an empty box keeps
-                    // whatever values it already had. The "N/A" and zero set above never reach a
-                    // box.
-                    if (bIsPlugIn)
-                    {
-                        targetM2SSDPropertyBox.Model = sModel;
-                        targetM2SSDPropertyBox.Capacity = ulCapacity;
-                    }
+                    // An empty slot gets the "N/A" and zero set above, so it keeps no earlier
+                    // drive's model and capacity.
+                    targetM2SSDPropertyBox.Model = sModel;
+                    targetM2SSDPropertyBox.Capacity = ulCapacity;
                 }
             }
 
