@@ -166,6 +166,7 @@ namespace MelleMex
         {
             // Main Window
             this.Loaded += MainWindow_Loaded;
+            this.Closed += MainWindow_Closed;
 
             // Application
             Dispatcher.ShutdownStarted += Dispatcher_ShutdownStarted;
@@ -481,6 +482,15 @@ namespace MelleMex
         {
         }
 
+        /// <summary>
+        /// The static system events would otherwise keep the closed window alive and notified.
+        /// </summary>
+        private void MainWindow_Closed(object sender, EventArgs e)
+        {
+            Microsoft.Win32.SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged;
+            Microsoft.Win32.SystemEvents.UserPreferenceChanged -= SystemEvents_UserPreferenceChanged;
+        }
+
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // Loaded can fire more than once for a window, for example after it is re-parented, so
@@ -704,11 +714,15 @@ namespace MelleMex
 
                 int flagValue = 0;
                 // The worker reports unsupported products by putting a numeric flag value in the
-                // exception message; a non-numeric message is shown nowhere.
+                // exception message; a non-numeric message is shown as it is.
                 if (int.TryParse(scanStorageRunWorkerCompletedEventArgs.Error.Message, out flagValue))
                 {
                     RAIDProductSupoortFlags raidProductSupoortFlags = (RAIDProductSupoortFlags)flagValue;
                     MessageBox.Show(string.Format("{0}", raidProductSupoortFlags));
+                }
+                else
+                {
+                    MessageBox.Show(scanStorageRunWorkerCompletedEventArgs.Error.Message);
                 }
 
                 #endregion
@@ -1238,9 +1252,6 @@ namespace MelleMex
 
                 if (string.IsNullOrEmpty(retrieveAppThemeName) || string.IsNullOrWhiteSpace(retrieveAppThemeName)) { return; }
 
-                this.AppTheme = newAppTheme;
-
-
                 #region change app style
 
                 Tuple<AppTheme, Accent> currentAppStyle = ThemeManager.DetectAppStyle((Application)Application.Current);
@@ -1250,6 +1261,9 @@ namespace MelleMex
                 ThemeManager.ChangeAppStyle(Application.Current, currentAppStyle.Item2, newAppThemeObject);
 
                 #endregion
+
+                // Recorded only after the style change succeeds, so a failure lets a later call retry.
+                this.AppTheme = newAppTheme;
             }
             catch (Exception ex)
             {

@@ -109,6 +109,9 @@ namespace MelleMex.Features
                 return bSuccess;
             }
 
+            // A card is bound, so the layout that the no-card overload disabled is enabled again.
+            this.layoutRootGrid.IsEnabled = true;
+
             // This equality check runs outside the lock. Two calls racing with different cards can
             // both go on, and the lock only serialises their bodies.
             if (null != this.m_raidCardManager)
@@ -493,7 +496,7 @@ namespace MelleMex.Features
                 currentWindow,
                 strHeader,
                 strDescription,
-                MessageDialogStyle.AffirmativeAndNegative, dialogSettings);
+                MessageDialogStyle.Affirmative, dialogSettings);
         }
         #endregion
         #endregion

@@ -69,6 +69,9 @@ namespace MelleMex.Features
                 return bSuccess;
             }
 
+            // A card is bound, so the layout that the no-card overload disabled is enabled again.
+            this.layoutRootGrid.IsEnabled = true;
+
             if (null != this.m_raidCardManager)
             {
                 if (true == this.m_raidCardManager.Equals(targetRAIDCard))
