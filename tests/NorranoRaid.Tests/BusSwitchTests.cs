@@ -38,16 +38,19 @@ namespace NorranoRaid.Tests
         }
 
         [Fact]
-        public void NuvotonSwitchOnSMBusPrimesTheRegisterBeforeReadingAndKeepsTheLowNibble()
+        public void NuvotonSwitchOnSMBusReadsTheSelectionAsItStandsAndKeepsTheLowNibble()
         {
             Machine.Use("machines/smbus-intel.xml");
             var busSwitch = new NuI2CBusSwitch(BusSwitchSlaveAddress.Read());
 
             Assert.True(busSwitch.Write(BusSelectingChannelTypes.ReservedRegion));
-            Assert.Equal(8, SimulatedMachine.Current.Find("SMBus", 0xE8).Registers[2]);
             Assert.True(busSwitch.Read(out BusSelectingChannelTypes channel));
+            Assert.Equal(BusSelectingChannelTypes.ReservedRegion, channel);
+            Assert.Equal(8, SimulatedMachine.Current.Find("SMBus", 0xE8).Registers[2]);
 
-            Assert.Equal(BusSelectingChannelTypes.MainChipset | BusSelectingChannelTypes.PCIeRegion, channel);
+            SimulatedMachine.Current.Find("SMBus", 0xE8).Registers[2] = 0xF4;
+            Assert.True(busSwitch.Read(out channel));
+            Assert.Equal(BusSelectingChannelTypes.Mdot2Region, channel);
             Assert.False(new NuI2CBusSwitch(0xEE).Read(out _));
         }
     }

@@ -65,17 +65,7 @@ namespace Norrano.ComputerSystemHardware.Logic.BusSwitch.Nuvoton
                 return isSucceeded;
             }
 
-            // Register 0x0002 is first written with 0x03 before reading it back; if that write
-            // fails, the read is skipped and false is returned.
-            isSucceeded =
-                (m_i2cCommander as SMBusCommand).WriteByte(
-                ConnectionSettings.SlaveAddress,
-                0x00000002,
-                0x03);
-            if (!isSucceeded)
-            {
-                return isSucceeded;
-            }
+            // Register 0x0002 is read as it stands, so reading never changes the selection.
             isSucceeded =
                 (m_i2cCommander as SMBusCommand).ReadByte(
                 ConnectionSettings.SlaveAddress,
@@ -101,8 +91,7 @@ namespace Norrano.ComputerSystemHardware.Logic.BusSwitch.Nuvoton
             }
 
             value = newSelection.To();
-            // The selection byte goes straight into register 0x0002 without the priming write used
-            // by Read.
+            // The selection byte goes straight into register 0x0002, the register Read reads.
             isSucceeded =
                 (m_i2cCommander as SMBusCommand).WriteByte(
                 ConnectionSettings.SlaveAddress,
