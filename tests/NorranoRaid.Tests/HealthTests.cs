@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using Norrano.Hardware.Storage.Controller.RAID;
 using Norrano.Hardware.Storage.Controller.RAID.EnvironmentController;
 using Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE;
@@ -57,6 +58,21 @@ namespace NorranoRaid.Tests
             Assert.Equal(new[] { true, false, true, false }, hrDisks.Select(d => d.Exists));
             Assert.Equal(1, hrDisks[2].Index);
             Assert.Equal("Seagate FireCuda 530 1TB", hrDisks[2].Model);
+        }
+
+        [Fact]
+        public void HardwareCardLoadsItsDisksOnceTheMarvellToolAnswersAfterAFailedQuery()
+        {
+            Machine.Use("machine.xml", m => m.Element("hba").Elements("pd").Remove());
+            RAIDCardBase card = Machine.Scan()[1];
+            var disks = new List<RAIDInternalPhysicalDiskSummary>();
+
+            card.ReadPhysicalDiskInfo(ref disks);
+            Assert.Empty(disks);
+
+            Machine.Use("machine.xml");
+            card.ReadPhysicalDiskInfo(ref disks);
+            Assert.Equal(new[] { true, false, true, false }, disks.Select(d => d.Exists));
         }
 
         [Theory]

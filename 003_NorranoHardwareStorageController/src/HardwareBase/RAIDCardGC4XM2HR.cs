@@ -200,9 +200,9 @@ namespace Norrano.Hardware.Storage.Controller.RAID.HardwareBase
         }
 
         /// <summary>
-        /// Runs the lookup only while the ID is still -1, which assumes the summary's constructor
-        /// sets -1. After the first success it returns true straight away, so a card swapped later
-        /// is not found again.
+        /// Runs the lookup while the ID is still -1, which assumes the summary's constructor sets
+        /// -1, or the disk table is not loaded yet. After the first success it returns true straight
+        /// away, so a card swapped later is not found again.
         /// </summary>
         private bool InitNVMeControllerInfoObject()
         {
@@ -210,7 +210,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.HardwareBase
             NVMeControllerSummary nvmeControllerInfo = null;
             InfoPdSummary cliPdInfo = null;
 
-            if (this.NVMeControllerInfo.ID == -1)
+            if (this.NVMeControllerInfo.ID == -1 || this.m_cliPdInfo == null)
             {
                 checkResult = this.RetrieveNVMeControllerInfo(
                     this.PhysicalDriveNumbers,
