@@ -148,9 +148,10 @@ namespace Norrano.Simulation
             Channel = (byte)SimulatedMachine.Number(e, "channel");
             Registers = new byte[256];
 
-            // The firmware text is three letters and a hexadecimal revision, e.g. "PAA01".
+            // The firmware text is three letters and a hexadecimal revision, e.g. "PAA01"; a shorter
+            // text is answered as its characters alone.
             string firmware = (string)e.Attribute("firmware") ?? string.Empty;
-            Firmware = (firmware.Length < 4) ? new byte[4] : firmware.Substring(0, 3).Select(c => (byte)c)
+            Firmware = (firmware.Length < 4) ? firmware.Select(c => (byte)c).ToArray() : firmware.Substring(0, 3).Select(c => (byte)c)
                 .Concat(new[] { Convert.ToByte(firmware.Substring(3), 16) }).ToArray();
             ChipID = (ushort)SimulatedMachine.Number(e, "chip");
             Temperatures = ((string)e.Attribute("temperatures") ?? string.Empty)

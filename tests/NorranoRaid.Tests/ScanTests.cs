@@ -45,6 +45,10 @@ namespace NorranoRaid.Tests
             Assert.Equal("PEA02", card.EnvironmentControllerInfo.FirmwareVersion);
             Assert.Equal("Pcie Slot3 x16_1", card.PCIeInfo.Title);
             Assert.Equal(2, SimulatedMachine.Current.Find("SMBus", 0xE8).Registers[2]);
+
+            // A controller that answers the firmware read with two bytes is left out like any other.
+            Machine.Use("machines/smbus-intel.xml", m => m.Elements("device").ElementAt(1).SetAttributeValue("firmware", "QQ"));
+            Assert.IsType<RAIDCardGC4XM2G4>(Assert.Single(Machine.Scan()));
         }
 
         [Fact]

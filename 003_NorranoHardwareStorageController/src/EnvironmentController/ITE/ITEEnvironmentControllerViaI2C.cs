@@ -139,6 +139,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (controller_object != null)
                 {
                     controller_object.ReleaseMutex();
+                    controller_object.Dispose();
                 }
             }
 
@@ -211,6 +212,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (controller_object != null)
                 {
                     controller_object.ReleaseMutex();
+                    controller_object.Dispose();
                 }
             }
 
@@ -276,6 +278,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (controller_object != null)
                 {
                     controller_object.ReleaseMutex();
+                    controller_object.Dispose();
                 }
             }
 
@@ -337,6 +340,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (controller_object != null)
                 {
                     controller_object.ReleaseMutex();
+                    controller_object.Dispose();
                 }
             }
 
@@ -448,22 +452,22 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (controller_object != null)
                 {
                     controller_object.ReleaseMutex();
+                    controller_object.Dispose();
                 }
             }
             
-            // This runs after the mutex is released. A reply shorter than 4 bytes, or longer than
-            // 16, is rejected even if the transfer reported Ok.
-            if (raw_data == null || raw_data.Count > 16 || raw_data.Count < 4)
+            // This runs after the mutex is released. A failed transfer, or a reply shorter than 4
+            // bytes or longer than 16, is rejected.
+            if (!result || raw_data == null || raw_data.Count > 16 || raw_data.Count < 4)
             {
                 result = false;
                 return result;
             }
             
             byte[] for_convert;
-            for_convert = raw_data.ToArray();
+            // Only the first four bytes received form the value, however long the reply.
+            for_convert = raw_data.GetRange(0, 4).ToArray();
             Array.Reverse(for_convert);
-            // With more than four bytes, the reversal moves the last bytes received to the front,
-            // so only those four form the value.
             pCurrentFirmwareVersion = BitConverter.ToUInt32(for_convert, 0);
             result = true;
 

@@ -150,6 +150,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (hMutex != null)
                 {
                     hMutex.ReleaseMutex();
+                    hMutex.Dispose();
                 }
             }
 
@@ -215,6 +216,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (hMutex != null)
                 {
                     hMutex.ReleaseMutex();
+                    hMutex.Dispose();
                 }
             }
 
@@ -271,6 +273,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (hMutex != null)
                 {
                     hMutex.ReleaseMutex();
+                    hMutex.Dispose();
                 }
             }
 
@@ -325,6 +328,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (hMutex != null)
                 {
                     hMutex.ReleaseMutex();
+                    hMutex.Dispose();
                 }
             }
 
@@ -420,13 +424,15 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 if (hMutex != null)
                 {
                     hMutex.ReleaseMutex();
+                    hMutex.Dispose();
                 }
             }
 
-            // Replies larger than 16 bytes or empty are rejected; ToUInt32 also needs at least 4
-            // bytes, so a reply of 1 to 3 bytes throws here.
-            if ((pBlockData.Count > 16) || // Too big size
-                (pBlockData.Count == 0)) // Empty receiving data
+            // A failed read, and replies larger than 16 bytes or shorter than the 4 bytes of the
+            // version, are rejected.
+            if (!bRet || // Failed read
+                (pBlockData.Count > 16) || // Too big size
+                (pBlockData.Count < 4)) // Too short receiving data
             {
                 bRet = false;
                 return bRet;
@@ -434,9 +440,9 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
             else
             {
                 // Little endian
-                var inputRaw = pBlockData.ToArray();
-                // The array is reversed so that the first received byte ends up in the top byte;
-                // for example bytes 01 02 03 04 give 0x01020304.
+                var inputRaw = pBlockData.GetRange(0, 4).ToArray();
+                // The first four bytes are reversed so that the first received byte ends up in the
+                // top byte; for example bytes 01 02 03 04 give 0x01020304.
                 Array.Reverse(inputRaw);
 
                 // Dword for the environment controller
