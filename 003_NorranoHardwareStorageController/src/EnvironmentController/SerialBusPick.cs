@@ -11,8 +11,8 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
         private static SerialBusPick m_instance;
 
         /// <summary>
-        /// Bus choice is made once per process through the singleton; CPUVendor is never assigned
-        /// here and stays at its default.
+        /// Bus choice is made once per process through the singleton, together with the CPUVendor
+        /// that it rests on.
         /// </summary>
         public SerialBusPick()
         {
@@ -24,6 +24,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
             EnvironmentControllerDetector.GetCPUVendor(out cpuVendor);
             RetrieveBusSelection(cpuVendor, out busSelection);
 
+            CPUVendor = cpuVendor;
             BusSelection = busSelection;
         }
 
