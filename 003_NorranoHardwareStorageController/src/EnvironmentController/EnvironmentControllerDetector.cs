@@ -366,11 +366,17 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
 
             try
             {
-                var searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard");
-                foreach (ManagementObject queryObj in searcher.Get())
+                using (var searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard"))
+                using (ManagementObjectCollection queryResults = searcher.Get())
                 {
-                    pModel = queryObj["Product"].ToString();
-                    break;
+                    foreach (ManagementObject queryObj in queryResults)
+                    {
+                        using (queryObj)
+                        {
+                            pModel = queryObj["Product"].ToString();
+                        }
+                        break;
+                    }
                 }
             }
             catch
