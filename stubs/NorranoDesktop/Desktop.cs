@@ -216,12 +216,11 @@ namespace Norrano.SkinColor
 namespace Norrano.MultiLanguage
 {
     /// <summary>
-    /// Which text of a node: its text, or its ToolTip attribute.
+    /// Which text of a node: its text.
     /// </summary>
     public enum MessageType
     {
         Text = 0,
-        ToolTip,
     }
 
     public class MultiLanguageChangedEventArgs : EventArgs
@@ -354,7 +353,7 @@ namespace Norrano.MultiLanguage
             node = provider?.Document?.SelectSingleNode(provider.XPath + "/" + textPath);
             if (node != null)
             {
-                text = (messageType == MessageType.ToolTip) ? node.Attributes?["ToolTip"]?.Value ?? string.Empty : node.InnerText;
+                text = node.InnerText;
             }
         }
 

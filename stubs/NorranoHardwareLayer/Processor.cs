@@ -53,9 +53,6 @@ namespace Norrano.Processor.Amd
         Summit_Ridge,
         Whitehaven,
         Naples,
-        Pinnacle_Ridge,
-        Colfax,
-        Matisse,
     }
 
     public static class AmdCPUParser
@@ -75,15 +72,6 @@ namespace Norrano.Processor.Amd
                     break;
                 case 0x00800F10:
                     codeName = AmdCodeNames.Whitehaven;
-                    break;
-                case 0x00800F82:
-                    codeName = AmdCodeNames.Pinnacle_Ridge;
-                    break;
-                case 0x00800F83:
-                    codeName = AmdCodeNames.Colfax;
-                    break;
-                case 0x00870F10:
-                    codeName = AmdCodeNames.Matisse;
                     break;
                 default:
                     codeName = AmdCodeNames.Unknown;
