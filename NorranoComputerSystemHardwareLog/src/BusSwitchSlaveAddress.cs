@@ -12,23 +12,23 @@ namespace Norrano.ComputerSystemHardware.Logic.BusSwitch
         public static uint Read()
         {
             uint returnValue = 0;
-            ProcessorVendors processorManufature = ProcessorVendors.UnknownIntelOrAmd;
-            uint processorManufatureExtension = 0;
-            ulong hexadecimalNumber = 0;
+            ProcessorVendors processorManufacturer = ProcessorVendors.UnknownIntelOrAmd;
+            uint processorManufacturerExtension = 0;
+            ulong motherboardGroupNumber = 0;
             ulong motherboardGroupMajorNumber = 0;
 
             ProcessorInterpretor.GetManuature(
-                out processorManufature, out processorManufatureExtension);
+                out processorManufacturer, out processorManufacturerExtension);
             
-            if (processorManufature ==
+            if (processorManufacturer ==
                 ProcessorVendors.GenuineIntel)
             {
                 MotherboardGroupNumber.Instance.GetGroupNumber(
-                    out hexadecimalNumber);
+                    out motherboardGroupNumber);
 
                 // Major group is bits 28-31 of the group number, e.g. 0x6A000000 gives 6.
                 motherboardGroupMajorNumber =
-                    (hexadecimalNumber >> 28) & 0x0000000F;
+                    (motherboardGroupNumber >> 28) & 0x0000000F;
 
                 if (motherboardGroupMajorNumber == 5)
                 {

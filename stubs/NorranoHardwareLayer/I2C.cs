@@ -11,7 +11,6 @@ namespace Norrano.ComputerSystemHardware.PCI.BusProtocol.I2C
         None = 0,
         Unknow,
         DeviceNotFound,
-        Default,
         IntelPCH,
         TitannitePath,
         ProjectTitan2Patiux,

@@ -145,8 +145,6 @@ namespace Norrano.ComputerSystemHardware.Logic.BusSwitch.ITE
             out II2cController destinationObject)
         {
             I2CPnPDeviceFinder i2cPnpDeviceFinder = null;
-            I2CControllerLocation i2cCommanderLocation =
-                I2CControllerLocation.Default;
             I2CPnPDeviceSummary i2cPnPDeviceSummary = null;
             I2CControlSettings i2cControlSettings = null;
 
@@ -158,9 +156,8 @@ namespace Norrano.ComputerSystemHardware.Logic.BusSwitch.ITE
                 return;
             }
 
-            i2cCommanderLocation = sourceI2cLocation;
             i2cPnpDeviceFinder.Read(
-                i2cCommanderLocation, out i2cPnPDeviceSummary);
+                sourceI2cLocation, out i2cPnPDeviceSummary);
             if (i2cPnPDeviceSummary is null)
             {
                 return;
@@ -174,7 +171,7 @@ namespace Norrano.ComputerSystemHardware.Logic.BusSwitch.ITE
                 AddressingMode = I2CBitAddressingModes.SevenBit,
             };
             destinationObject = new IntelI2cController(
-                i2cCommanderLocation,
+                sourceI2cLocation,
                 i2cPnPDeviceSummary.SignedDriver.Location,
                 i2cControlSettings);
         }

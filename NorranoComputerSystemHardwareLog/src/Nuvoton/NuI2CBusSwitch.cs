@@ -67,7 +67,7 @@ namespace Norrano.ComputerSystemHardware.Logic.BusSwitch.Nuvoton
 
             // Register 0x0002 is read as it stands, so reading never changes the selection.
             isSucceeded =
-                (m_i2cCommander as SMBusCommand).ReadByte(
+                m_i2cCommander.ReadByte(
                 ConnectionSettings.SlaveAddress,
                 0x00000002,
                 out returnValue);
@@ -93,7 +93,7 @@ namespace Norrano.ComputerSystemHardware.Logic.BusSwitch.Nuvoton
             value = newSelection.To();
             // The selection byte goes straight into register 0x0002, the register Read reads.
             isSucceeded =
-                (m_i2cCommander as SMBusCommand).WriteByte(
+                m_i2cCommander.WriteByte(
                 ConnectionSettings.SlaveAddress,
                 0x00000002,
                 value);
