@@ -5,9 +5,9 @@ using System.Collections.Generic;
 
 namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
 {
-    public class ITEEnvironmentController : EnvironemtnControllerBase
+    public class ITEEnvironmentController : EnvironmentControllerBase
     {
-        private EnvironemtnControllerBase m_ecManager;
+        private EnvironmentControllerBase m_ecManager;
 
         /// <summary>
         /// When the bus selection is Unknown no backend is created, and every member then reports

@@ -12,7 +12,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
     /// Talks to the environment controller through the bus controller picked for the CPU vendor.
     /// IsSupported becomes true only when that controller object was built.
     /// </summary>
-    public class ITEEnvironmentControllerViaI2C : EnvironemtnControllerBase
+    public class ITEEnvironmentControllerViaI2C : EnvironmentControllerBase
     {
         /// <summary>
         /// This is an instance for i2c helper function. It will provide to help readfn/writefn functions.

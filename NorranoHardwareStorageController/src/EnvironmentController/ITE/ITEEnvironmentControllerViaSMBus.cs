@@ -12,7 +12,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
     /// <summary>
     /// ITE environment controller process by SM bus path.
     /// </summary>
-    public class ITEEnvironmentControllerViaSMBus : EnvironemtnControllerBase
+    public class ITEEnvironmentControllerViaSMBus : EnvironmentControllerBase
     {
         #region Declaration
         // SM bus attribute

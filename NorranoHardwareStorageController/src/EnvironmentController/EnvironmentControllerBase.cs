@@ -5,7 +5,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
     /// <summary>
     /// An environment controller on a RAID card, reached at one bus address (IoPort).
     /// </summary>
-    public abstract class EnvironemtnControllerBase
+    public abstract class EnvironmentControllerBase
     {
         public virtual EnvironmentControllerVendors Vendor { get; set; }
 
