@@ -717,8 +717,8 @@ namespace MelleMex
                 // exception message; a non-numeric message is shown as it is.
                 if (int.TryParse(scanStorageRunWorkerCompletedEventArgs.Error.Message, out flagValue))
                 {
-                    RAIDProductSupoortFlags raidProductSupoortFlags = (RAIDProductSupoortFlags)flagValue;
-                    MessageBox.Show(string.Format("{0}", raidProductSupoortFlags));
+                    RAIDProductSupportFlags raidProductSupportFlags = (RAIDProductSupportFlags)flagValue;
+                    MessageBox.Show(string.Format("{0}", raidProductSupportFlags));
                 }
                 else
                 {

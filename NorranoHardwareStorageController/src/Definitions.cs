@@ -57,7 +57,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID
     /// <summary>
     /// Custom result level for support RAID card.
     /// </summary>
-    public enum RAIDProductSupoortFlags
+    public enum RAIDProductSupportFlags
     {
         /// <summary>
         /// Support is 0. Every other value is a warning or an error.
