@@ -51,7 +51,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
                     // example 0x71 becomes 0xE2.
                     monitorCommandAddress = deviceSlaveAddress[slaveAddrIndex] << 1;
 
-                    if (newASFController.ReadByte(monitorCommandAddress, 45, out foundDeviceSlaveAddress))
+                    if (newASFController.ReadByte(monitorCommandAddress, (uint)ITE.ITECommandIDs.FanReadMode, out foundDeviceSlaveAddress))
                     {
                         if (foundDeviceSlaveAddress != 0)
                         {

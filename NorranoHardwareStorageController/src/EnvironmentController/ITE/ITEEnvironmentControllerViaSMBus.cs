@@ -29,7 +29,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
         /// A zero address leaves the object unsupported. The firmware version is read last because
         /// RetrieveFirmwareVersion needs IsSupported and the bus switch to be set first.
         /// </summary>
-        public ITEEnvironmentControllerViaSMBus(uint deviceSalveAddress)
+        public ITEEnvironmentControllerViaSMBus(uint deviceSlaveAddress)
         {
             uint smBusVendorID = 0;
             uint smBusIoPort = 0;
@@ -39,12 +39,12 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
             // this exact name for the lock to work.
             MutexName = "NCT5945_Mutex";
 
-            if (deviceSalveAddress == 0)
+            if (deviceSlaveAddress == 0)
             {
                 return;
             }
 
-            IoPort = deviceSalveAddress;
+            IoPort = deviceSlaveAddress;
             Vendor = EnvironmentControllerVendors.None;
             FirmwareVersion = 0;
 
@@ -60,7 +60,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 InitBusSwitch();
 
                 RetrieveFirmwareVersion(out fwVersion);
-                FirmwareVersion = (uint)fwVersion;
+                FirmwareVersion = fwVersion;
             }
         }
         #endregion
@@ -117,7 +117,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 }
 
                 // Sending command to target IC
-                commandAddress = 17;
+                commandAddress = (uint)ITECommandIDs.HardwareMonitor;
                 pBlockData = new List<byte>();
 
                 bRet = m_smBusManager.ReadBlock(IoPort, commandAddress, ref pBlockData);
@@ -201,7 +201,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 }
 
                 // Sending command to target IC
-                commandAddress = 45;
+                commandAddress = (uint)ITECommandIDs.FanReadMode;
                 bRet = m_smBusManager.ReadByte(IoPort, commandAddress, out rawValue);
                 // The raw byte is cast without range checking, so unknown values pass through as
                 // undefined enum values.
@@ -260,7 +260,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 }
 
                 // Sending command to target IC
-                commandAddress = 47;
+                commandAddress = (uint)ITECommandIDs.FanWriteMode;
                 rawValue = (byte)newRAIDFanProfileType;
                 bRet = m_smBusManager.WriteByte(IoPort, commandAddress, rawValue);
             }
@@ -316,7 +316,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 }
 
                 // Sending command to target IC
-                commandAddress = 43;
+                commandAddress = (uint)ITECommandIDs.FanDebugDutyCycle;
                 bRet = m_smBusManager.WriteByte(IoPort, commandAddress, newFanDebugDuty);
             }
             catch
@@ -361,7 +361,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 return bRet;
             }
 
-            commandAddress = 15;
+            commandAddress = (uint)ITECommandIDs.ChipID;
 
             bRet = m_smBusManager.ReadWord(IoPort, commandAddress, out rawValue);
             chipID = rawValue;
@@ -412,7 +412,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 }
 
                 // Sending command to target IC
-                commandAddress = 13;
+                commandAddress = (uint)ITECommandIDs.FirmwareVersion;
                 bRet = m_smBusManager.ReadBlock(IoPort, commandAddress, ref pBlockData);
             }
             catch
@@ -525,8 +525,6 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
         {
             bool bRet = false;
 
-            BusSelectingChannelTypes newChannelSelecingValue = BusSelectingChannelTypes.None;
-
             // With no switch present there is nothing to change, so this counts as success.
             if (m_busSwitchManager == null)
             {
@@ -541,8 +539,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
             }
 
             // Switch bus channel for environment controller IC
-            newChannelSelecingValue = BusSelectingChannelTypes.PCIeRegion;
-            bRet = m_busSwitchManager.Write(newChannelSelecingValue);
+            bRet = m_busSwitchManager.Write(BusSelectingChannelTypes.PCIeRegion);
 
             return bRet;
         }
