@@ -10,7 +10,6 @@ namespace Norrano.ComputerSystemHardware.PCI.BusProtocol.I2C
     {
         None = 0,
         Unknow,
-        DeviceNotFound,
         IntelPCH,
         TitannitePath,
         ProjectTitan2Patiux,

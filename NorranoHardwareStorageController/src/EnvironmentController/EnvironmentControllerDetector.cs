@@ -57,15 +57,12 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
 
         public string MutexName { get; set; }
 
-        public void Read(UInt32 deviceSalveAddress, out RAIDCardModels pRaidCardModel)
+        public void Read(UInt32 deviceSlaveAddress, out RAIDCardModels pRaidCardModel)
         {
-            uint deviceVendorID;
-            EnvironmentControllerVendors fwVendorID;
-
-            Read(deviceSalveAddress, out deviceVendorID, out fwVendorID, out pRaidCardModel);
+            Read(deviceSlaveAddress, out _, out _, out pRaidCardModel);
         }
 
-        public void Read(UInt32 deviceSalveAddress,
+        public void Read(UInt32 deviceSlaveAddress,
                          out uint pEcFirmwareVersionRawValue,
                          out EnvironmentControllerVendors pEcVendor,
                          out RAIDCardModels pRaidCardModel)
@@ -81,7 +78,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
                 return;
             }
 
-            if (!RetrieveFirmwareVersion(deviceSalveAddress, out pEcFirmwareVersionRawValue))
+            if (!RetrieveFirmwareVersion(deviceSlaveAddress, out pEcFirmwareVersionRawValue))
             {
                 return;
             }
@@ -94,7 +91,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
 
             // The low byte is masked off so every firmware revision of one card maps to the same
             // model value; for example 0x12345607 becomes 0x12345600.
-            deviceVendorID = (UInt32)(pEcFirmwareVersionRawValue & 0xFFFFFF00);
+            deviceVendorID = pEcFirmwareVersionRawValue & 0xFFFFFF00;
 
             switch ((RAIDCardModels)deviceVendorID)
             {
@@ -117,7 +114,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
             }
         }
 
-        protected bool RetrieveFirmwareVersion(UInt32 deviceSalveAddress, out uint pCurrentFirmwareVersion)
+        protected bool RetrieveFirmwareVersion(UInt32 deviceSlaveAddress, out uint pCurrentFirmwareVersion)
         {
             bool bRet = false;
 
@@ -130,12 +127,12 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController
                 return bRet;
             }
 
-            if (deviceSalveAddress == 0)
+            if (deviceSlaveAddress == 0)
             {
                 return bRet;
             }
 
-            iteECM = new ITE.ITEEnvironmentController(deviceSalveAddress);
+            iteECM = new ITE.ITEEnvironmentController(deviceSlaveAddress);
 
             if (!iteECM.IsSupported)
             {

@@ -13,7 +13,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
         /// When the bus selection is Unknown no backend is created, and every member then reports
         /// unsupported, zero or empty values.
         /// </summary>
-        public ITEEnvironmentController(UInt32 deviceSalveAddress)
+        public ITEEnvironmentController(UInt32 deviceSlaveAddress)
         {
             SerialBusTypes busSelection = SerialBusTypes.Unknown;
 
@@ -23,12 +23,12 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
             {
                 case SerialBusTypes.I2C:
                     // I2C protocol
-                    m_ecManager = new ITEEnvironmentControllerViaI2C(deviceSalveAddress);
+                    m_ecManager = new ITEEnvironmentControllerViaI2C(deviceSlaveAddress);
                     break;
 
                 case SerialBusTypes.SMBus:
                     // SM Bus protocol
-                    m_ecManager = new ITEEnvironmentControllerViaSMBus(deviceSalveAddress);
+                    m_ecManager = new ITEEnvironmentControllerViaSMBus(deviceSlaveAddress);
                     break;
             }
         }

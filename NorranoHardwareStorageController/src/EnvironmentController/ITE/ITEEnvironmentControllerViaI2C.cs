@@ -21,22 +21,22 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
         /// <summary>
         /// Constructor. It may perform some i2c helper function to discovery device vendor and some information base on device vendor.
         /// </summary>
-        /// <param name="deviceSalveAddress">salve address for i2c communication</param>
-        public ITEEnvironmentControllerViaI2C(UInt32 deviceSalveAddress)
+        /// <param name="deviceSlaveAddress">slave address for i2c communication</param>
+        public ITEEnvironmentControllerViaI2C(UInt32 deviceSlaveAddress)
         {
-            UInt32 currentFirmwareVerison = 0;
+            UInt32 currentFirmwareVersion = 0;
             ProcessorVendors cpuVendor = ProcessorVendors.None;
             this.m_i2cManager = null;
             this.MutexName = String.Empty;
 
             // A zero slave address returns before any bus setup, so IsSupported and the firmware
             // version keep their defaults and every call returns false.
-            if (deviceSalveAddress == 0)
+            if (deviceSlaveAddress == 0)
             {
                 return;
             }
 
-            this.IoPort = deviceSalveAddress;
+            this.IoPort = deviceSlaveAddress;
             this.Vendor = EnvironmentControllerVendors.None;
             this.FirmwareVersion = 0;
 
@@ -53,8 +53,8 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 this.Vendor = EnvironmentControllerVendors.ITE;
                 // A failed read leaves the version at 0, since the out value is reset first.
                 // Construction still succeeds.
-                this.RetrieveFirmwareVersion(out currentFirmwareVerison);
-                this.FirmwareVersion = currentFirmwareVerison;
+                this.RetrieveFirmwareVersion(out currentFirmwareVersion);
+                this.FirmwareVersion = currentFirmwareVersion;
             }
         }
 
@@ -120,10 +120,10 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 I2CBulkDataParameter.ToParameter(this.IoPort, source_cmd_id, 14, out source_cmd_param);
                 raw_data = new List<byte>();
                 result = (this.m_i2cManager.Read(source_cmd_param, ref raw_data) == I2CTransferStatus.Ok);
-                if (result == true)
+                if (result)
                 {
                     ITERawConverter.To(raw_data, ref pCurrentRAIDSensorDatas);
-                    result = (pCurrentRAIDSensorDatas.Count > 0 ? true : false);
+                    result = (pCurrentRAIDSensorDatas.Count > 0);
 
                 }
 
@@ -524,7 +524,6 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
         private void InitIntelObject(I2CControllerLocation sourceI2cLocation, out II2cController destinationObject)
         {
             I2CPnPDeviceFinder current_i2c_device = null;
-            I2CControllerLocation target_controller_location = I2CControllerLocation.DeviceNotFound;
             I2CPnPDeviceSummary controller_summary = null;
             I2CControlSettings control_param = null;
 
@@ -540,9 +539,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 return;
             }
 
-            target_controller_location = sourceI2cLocation;
-
-            current_i2c_device.Read(target_controller_location, out controller_summary);
+            current_i2c_device.Read(sourceI2cLocation, out controller_summary);
 
             if (controller_summary == null)
             {
@@ -557,7 +554,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 BusSpeed = I2CBusSpeed.Standard
             };
             //for intel new driver
-            destinationObject = new IntelI2cController(target_controller_location, controller_summary.SignedDriver.Location, control_param);
+            destinationObject = new IntelI2cController(sourceI2cLocation, controller_summary.SignedDriver.Location, control_param);
         }
 
         /// <summary>
@@ -568,7 +565,6 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
         private void InitAmdObject(I2CControllerLocation sourceI2cLocation, out II2cController destinationObject)
         {
             I2CPnPDeviceFinder current_i2c_device = null;
-            I2CControllerLocation target_controller_location = I2CControllerLocation.DeviceNotFound;
             I2CPnPDeviceSummary controller_summary = null;
             I2CControlSettings control_param = null;
 
@@ -582,9 +578,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 return;
             }
 
-            target_controller_location = sourceI2cLocation;
-
-            current_i2c_device.Read(target_controller_location, out controller_summary);
+            current_i2c_device.Read(sourceI2cLocation, out controller_summary);
 
             if (controller_summary == null)
             {
@@ -599,7 +593,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
             };
 
             //for amd  new driver
-            destinationObject = new AmdI2cController(target_controller_location, control_param);
+            destinationObject = new AmdI2cController(sourceI2cLocation, control_param);
         }
 
         #endregion
