@@ -72,7 +72,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID
 
         public void EnableI2cSwitchBySlot(PCIeDeviceDetectingInfo srcInfo)
         {
-            PCIeBusDetection pcieBusDection = PCIeBusDetection.Instance;
+            PCIeBusDetection pcieBusDetection = PCIeBusDetection.Instance;
             // The same switch controller id is passed for every slot; only the slot name varies.
             uint uSwitchConid = 0x20000000;
             string slotName="";
@@ -99,13 +99,13 @@ namespace Norrano.Hardware.Storage.Controller.RAID
                     break;
             }
 
-            pcieBusDection.EnableI2cSwitchbySlotItem(uSwitchConid, slotName);
+            pcieBusDetection.EnableI2cSwitchbySlotItem(uSwitchConid, slotName);
 
         }
 
         public void EnableI2cSwitchBySlotEx(string sPCIeInfoTitle )
         {
-            PCIeBusDetection pcieBusDection = PCIeBusDetection.Instance;
+            PCIeBusDetection pcieBusDetection = PCIeBusDetection.Instance;
             uint uSwitchConid = 0x20000000;
             // If the title matches none of the five below, the empty name is passed unchanged to
             // EnableI2cSwitchbySlotItem.
@@ -133,7 +133,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID
                 slotName = "SLOT5";
             }
 
-            pcieBusDection.EnableI2cSwitchbySlotItem(uSwitchConid, slotName);
+            pcieBusDetection.EnableI2cSwitchbySlotItem(uSwitchConid, slotName);
 
         }
 
@@ -343,11 +343,11 @@ namespace Norrano.Hardware.Storage.Controller.RAID
 				return result;
 			}
 
-			List<int> tagretPhysicalDrives = new List<int>();
+			List<int> targetPhysicalDrives = new List<int>();
 				
-			PCIClassDiskDriveManagement.DiskDriveInstance.GetDevice(targetBusAddress, ref tagretPhysicalDrives);
+			PCIClassDiskDriveManagement.DiskDriveInstance.GetDevice(targetBusAddress, ref targetPhysicalDrives);
 
-			if (tagretPhysicalDrives.Count == 0)
+			if (targetPhysicalDrives.Count == 0)
 			{
 				return result;
 			}
@@ -356,9 +356,9 @@ namespace Norrano.Hardware.Storage.Controller.RAID
 			
 			targetRAIDCard.PCIeInfo.Title = targetPCIeInfos[0].Title;
 
-			for (int i = 0; i < tagretPhysicalDrives.Count; i++)
+			for (int i = 0; i < targetPhysicalDrives.Count; i++)
 			{
-				targetRAIDCard.PhysicalDriveNumbers.Add(tagretPhysicalDrives[i]);
+				targetRAIDCard.PhysicalDriveNumbers.Add(targetPhysicalDrives[i]);
 			}
 
 			pCurrentRAIDCards.Add(targetRAIDCard);
@@ -571,11 +571,11 @@ namespace Norrano.Hardware.Storage.Controller.RAID
 
                         if (targetBusAddress.Count > 0)
                         {
-                            List<int> tagretPhysicalDrives = new List<int>();
+                            List<int> targetPhysicalDrives = new List<int>();
 
-                            PCIClassDiskDriveManagement.DiskDriveInstance.GetDevice(targetBusAddress, ref tagretPhysicalDrives);
+                            PCIClassDiskDriveManagement.DiskDriveInstance.GetDevice(targetBusAddress, ref targetPhysicalDrives);
 
-                            if (tagretPhysicalDrives.Count != 0)
+                            if (targetPhysicalDrives.Count != 0)
                             {
                                 // The slave address here is already doubled when stored by
                                 // RetrieveEnvironmentControllerPortInfo, so it is not doubled
@@ -592,9 +592,9 @@ namespace Norrano.Hardware.Storage.Controller.RAID
                                             RAIDCardGC4XM2G4 targetMixedRAIDCard = new RAIDCardGC4XM2G4(targetSlaveAddress, RAIDToolkitVendors.Microsoft);
                                             targetMixedRAIDCard.PCIeInfo.Title = tempPCIeInfos[0].Title;
 
-                                            for (int i = 0; i < tagretPhysicalDrives.Count; i++)
+                                            for (int i = 0; i < targetPhysicalDrives.Count; i++)
                                             {
-                                                targetMixedRAIDCard.PhysicalDriveNumbers.Add(tagretPhysicalDrives[i]);
+                                                targetMixedRAIDCard.PhysicalDriveNumbers.Add(targetPhysicalDrives[i]);
                                             }
 
                                             pCurrentRAIDCards.Add(targetMixedRAIDCard);
@@ -607,9 +607,9 @@ namespace Norrano.Hardware.Storage.Controller.RAID
                                             RAIDCardGC4XM2HR targetMixedRAIDCard = new RAIDCardGC4XM2HR(targetSlaveAddress, RAIDToolkitVendors.Marvell);
                                             targetMixedRAIDCard.PCIeInfo.Title = tempPCIeInfos[0].Title;
 
-                                            for (int i = 0; i < tagretPhysicalDrives.Count; i++)
+                                            for (int i = 0; i < targetPhysicalDrives.Count; i++)
                                             {
-                                                targetMixedRAIDCard.PhysicalDriveNumbers.Add(tagretPhysicalDrives[i]);
+                                                targetMixedRAIDCard.PhysicalDriveNumbers.Add(targetPhysicalDrives[i]);
                                             }
 
                                             pCurrentRAIDCards.Add(targetMixedRAIDCard);
@@ -746,11 +746,11 @@ namespace Norrano.Hardware.Storage.Controller.RAID
 				return result;
 			}
 
-			List<int> tagretPhysicalDrives = new List<int>();
+			List<int> targetPhysicalDrives = new List<int>();
 				
-			PCIClassDiskDriveManagement.DiskDriveInstance.GetDevice(targetBusAddress, ref tagretPhysicalDrives);
+			PCIClassDiskDriveManagement.DiskDriveInstance.GetDevice(targetBusAddress, ref targetPhysicalDrives);
 
-			if (tagretPhysicalDrives.Count == 0)
+			if (targetPhysicalDrives.Count == 0)
 			{
 				return result;
 			}
@@ -769,9 +769,9 @@ namespace Norrano.Hardware.Storage.Controller.RAID
 						RAIDCardGC4XM2G4 targetMixedRAIDCard = new RAIDCardGC4XM2G4(targetSlaveAddress, RAIDToolkitVendors.Microsoft);
 						targetMixedRAIDCard.PCIeInfo.Title = targetPCIeInfos[0].Title;
 
-						for (int i = 0; i< tagretPhysicalDrives.Count; i++)
+						for (int i = 0; i< targetPhysicalDrives.Count; i++)
 						{
-							targetMixedRAIDCard.PhysicalDriveNumbers.Add(tagretPhysicalDrives[i]);
+							targetMixedRAIDCard.PhysicalDriveNumbers.Add(targetPhysicalDrives[i]);
 						}
 
 						pCurrentRAIDCards.Add(targetMixedRAIDCard);
@@ -784,9 +784,9 @@ namespace Norrano.Hardware.Storage.Controller.RAID
 						RAIDCardGC4XM2HR targetMixedRAIDCard = new RAIDCardGC4XM2HR(targetSlaveAddress, RAIDToolkitVendors.Marvell);
 						targetMixedRAIDCard.PCIeInfo.Title = targetPCIeInfos[0].Title;
 
-						for (int i = 0; i < tagretPhysicalDrives.Count; i++)
+						for (int i = 0; i < targetPhysicalDrives.Count; i++)
 						{
-							targetMixedRAIDCard.PhysicalDriveNumbers.Add(tagretPhysicalDrives[i]);
+							targetMixedRAIDCard.PhysicalDriveNumbers.Add(targetPhysicalDrives[i]);
 						}
 
 						pCurrentRAIDCards.Add(targetMixedRAIDCard);

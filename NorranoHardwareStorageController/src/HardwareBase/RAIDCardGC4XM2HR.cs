@@ -285,13 +285,13 @@ namespace Norrano.Hardware.Storage.Controller.RAID.HardwareBase
 
             if (physicalDiskIndex >= 0)
             {
-                RAIDMnvCli mlmCli = RAIDMnvCli.Instance;
+                RAIDMnvCli mnvCli = RAIDMnvCli.Instance;
 
-                if (mlmCli.IsSupported == true)
+                if (mnvCli.IsSupported == true)
                 {
                     int tempValue = 0;
 
-                    mlmCli.GetNvmeTemp(
+                    mnvCli.GetNvmeTemp(
                         nvmeSlotIndex,
                         physicalDiskIndex,
                         out tempValue);
@@ -563,19 +563,19 @@ namespace Norrano.Hardware.Storage.Controller.RAID.HardwareBase
             out NVMeControllerSummary destinationData)
         {
             bool checkResult = false;
-            RAIDMnvCli mlmCli = null;
+            RAIDMnvCli mnvCli = null;
             int nvmeControllerAmount = 0;
             List<InfoHbaItem> ptrHbaInfo = null;
 
             destinationData = null;
 
-            mlmCli = RAIDMnvCli.Instance;
-            if (mlmCli.IsSupported == false)
+            mnvCli = RAIDMnvCli.Instance;
+            if (mnvCli.IsSupported == false)
             {
                 return checkResult;
             }
 
-            nvmeControllerAmount = mlmCli.GetNVMeControllerAmount();
+            nvmeControllerAmount = mnvCli.GetNVMeControllerAmount();
             if (nvmeControllerAmount == 0)
             {
                 return checkResult;
@@ -583,7 +583,7 @@ namespace Norrano.Hardware.Storage.Controller.RAID.HardwareBase
 
             ptrHbaInfo = new List<InfoHbaItem>();
 
-            checkResult = mlmCli.GetNvmeHbaInfo(
+            checkResult = mnvCli.GetNvmeHbaInfo(
                 nvmeControllerAmount,
                 ref ptrHbaInfo);
 

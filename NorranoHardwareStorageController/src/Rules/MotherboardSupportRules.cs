@@ -16,17 +16,17 @@ namespace Norrano.Hardware.Storage.Controller.RAID.Rules
         {
             bool checkResult = false;
             Processor.ProcessorVendors cpuVendor = 0;
-            uint cpuCodeName = 0;
+            uint cpuSignature = 0;
 
             pToDoItem = RAIDCardToDoTypes.None;
 
-            Processor.ProcessorInterpretor.GetManuature(out cpuVendor, out cpuCodeName);
+            Processor.ProcessorInterpretor.GetManuature(out cpuVendor, out cpuSignature);
 
             switch (cpuVendor)
             {
                 case Processor.ProcessorVendors.AMD:
                     {
-                        checkResult = CheckSpecialCase4AMDPlatform(cpuCodeName, out pToDoItem);
+                        checkResult = CheckSpecialCase4AMDPlatform(cpuSignature, out pToDoItem);
                         break;
                     }
 
@@ -45,24 +45,24 @@ namespace Norrano.Hardware.Storage.Controller.RAID.Rules
         {
             bool checkResult = false;
             Processor.ProcessorVendors cpuVendor = 0;
-            uint cpuCodeName = 0;
+            uint cpuSignature = 0;
 
             pToDoItem = RAIDCardToDoTypes.None;
 
-            Processor.ProcessorInterpretor.GetManuature(out cpuVendor, out cpuCodeName);
+            Processor.ProcessorInterpretor.GetManuature(out cpuVendor, out cpuSignature);
 
             switch (cpuVendor)
             {
                 case Processor.ProcessorVendors.AMD:
                     {
                         checkResult = CheckSpecialCase4AMDPlatform(
-                            cpuCodeName,
+                            cpuSignature,
                             out pToDoItem);
 
                         if (checkResult == true)
                         {
                             checkResult = CheckCpuSupport4AMDPlatform(
-                                cpuCodeName);
+                                cpuSignature);
 
                             if (checkResult == false)
                             {

@@ -14,8 +14,8 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
         public static void To(List<byte> sourceRawDatas, ref List<RAIDSensorData> destinationDatas)
         {
             Int32 source_index = 0;
-            byte TempTmp = 0;
-            byte RawTemp = 0;
+            byte fan_high_byte = 0;
+            byte fan_low_byte = 0;
 
             if (destinationDatas == null)
             {
@@ -58,15 +58,15 @@ namespace Norrano.Hardware.Storage.Controller.RAID.EnvironmentController.ITE
                 {
                     // Byte 12 is kept as the fan high byte. It adds no entry until byte 13
                     // arrives.
-                    TempTmp = item;
+                    fan_high_byte = item;
                 }
                 else if (source_index == 13)
                 {
-                    RawTemp = item;
+                    fan_low_byte = item;
                     new_data.Title = "FAN";
                     new_data.Type = RAIDSensorTypes.Fan;
                     // Example: bytes 0x01 and 0x2C give 0x012C, which is 300.
-                    Int32 new_value = (TempTmp << 8) + RawTemp;
+                    Int32 new_value = (fan_high_byte << 8) + fan_low_byte;
                     new_data.Value = new_value;
                 }
                 else
