@@ -446,12 +446,12 @@ namespace Norrano.Hardware.Storage.Controller.RAID.HardwareBase
         private void InitEnvironmentControllerObject(
             uint smbusSlaveAddress,
             out ITEEnvironmentController pEnvironmentControlManager,
-            out EnvironmentControllerSummary pEnvironmentControlerInfo)
+            out EnvironmentControllerSummary pEnvironmentControllerInfo)
         {
             string firmwareVersion = string.Empty;
 
             pEnvironmentControlManager = null;
-            pEnvironmentControlerInfo = null;
+            pEnvironmentControllerInfo = null;
 
             if (smbusSlaveAddress == 0)
             {
@@ -465,9 +465,9 @@ namespace Norrano.Hardware.Storage.Controller.RAID.HardwareBase
                 return;
             }
 
-            pEnvironmentControlerInfo = new EnvironmentControllerSummary();
+            pEnvironmentControllerInfo = new EnvironmentControllerSummary();
 
-            pEnvironmentControlerInfo.Vendor = pEnvironmentControlManager.Vendor;
+            pEnvironmentControllerInfo.Vendor = pEnvironmentControlManager.Vendor;
 
             ITERawConverter.ToFirmwareVersionText(
                 pEnvironmentControlManager.FirmwareVersion,
@@ -476,10 +476,10 @@ namespace Norrano.Hardware.Storage.Controller.RAID.HardwareBase
             if (string.IsNullOrEmpty(firmwareVersion) == false &&
                 string.IsNullOrWhiteSpace(firmwareVersion) == false)
             {
-                pEnvironmentControlerInfo.FirmwareVersion = firmwareVersion;
+                pEnvironmentControllerInfo.FirmwareVersion = firmwareVersion;
             }
 
-            pEnvironmentControlerInfo.SlaveAddress = smbusSlaveAddress;
+            pEnvironmentControllerInfo.SlaveAddress = smbusSlaveAddress;
         }
 
         /// <summary>

@@ -266,12 +266,12 @@ namespace Norrano.Hardware.Storage.Controller.RAID.SoftwareBase
         private void InitEnvironmentControllerObject(
             uint smbusSlaveAddress,
             out EnvironmentController.ITE.ITEEnvironmentController pEnvironmentControlManager,
-            out EnvironmentController.EnvironmentControllerSummary pEnvironmentControlerInfo)
+            out EnvironmentController.EnvironmentControllerSummary pEnvironmentControllerInfo)
         {
             string firmwareVersion = string.Empty;
 
             pEnvironmentControlManager = null;
-            pEnvironmentControlerInfo = null;
+            pEnvironmentControllerInfo = null;
 
             if (smbusSlaveAddress == 0)
             {
@@ -286,9 +286,9 @@ namespace Norrano.Hardware.Storage.Controller.RAID.SoftwareBase
                 return;
             }
 
-            pEnvironmentControlerInfo = new EnvironmentController.EnvironmentControllerSummary();
+            pEnvironmentControllerInfo = new EnvironmentController.EnvironmentControllerSummary();
 
-            pEnvironmentControlerInfo.Vendor = pEnvironmentControlManager.Vendor;
+            pEnvironmentControllerInfo.Vendor = pEnvironmentControlManager.Vendor;
 
             EnvironmentController.ITE.ITERawConverter.ToFirmwareVersionText(
                 pEnvironmentControlManager.FirmwareVersion,
@@ -297,10 +297,10 @@ namespace Norrano.Hardware.Storage.Controller.RAID.SoftwareBase
             if (string.IsNullOrEmpty(firmwareVersion) == false &&
                 string.IsNullOrWhiteSpace(firmwareVersion) == false)
             {
-                pEnvironmentControlerInfo.FirmwareVersion = firmwareVersion;
+                pEnvironmentControllerInfo.FirmwareVersion = firmwareVersion;
             }
 
-            pEnvironmentControlerInfo.SlaveAddress = smbusSlaveAddress;
+            pEnvironmentControllerInfo.SlaveAddress = smbusSlaveAddress;
         }
     }
 }
