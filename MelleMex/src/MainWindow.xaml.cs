@@ -1193,7 +1193,7 @@ namespace MelleMex
 
                 // The current app theme is kept and only the accent is swapped, so colour and
                 // theme can change independently.
-                Tuple<AppTheme, Accent> currentAppStyle = ThemeManager.DetectAppStyle((Application)Application.Current);
+                Tuple<AppTheme, Accent> currentAppStyle = ThemeManager.DetectAppStyle(Application.Current);
 
                 Accent newAccent = ThemeManager.GetAccent(newSkinColorName);
                 ThemeManager.ChangeAppStyle(Application.Current, newAccent, currentAppStyle.Item1);
@@ -1229,7 +1229,7 @@ namespace MelleMex
         {
         }
 
-        private void ChangeUserControl(AppThemeTypes newAAppThemeType)
+        private void ChangeUserControl(AppThemeTypes newAppThemeType)
         {
         }
 
@@ -1254,7 +1254,7 @@ namespace MelleMex
 
                 #region change app style
 
-                Tuple<AppTheme, Accent> currentAppStyle = ThemeManager.DetectAppStyle((Application)Application.Current);
+                Tuple<AppTheme, Accent> currentAppStyle = ThemeManager.DetectAppStyle(Application.Current);
 
                 AppTheme newAppThemeObject = ThemeManager.GetAppTheme(retrieveAppThemeName);
                 // The current accent is kept and only the theme is replaced.
@@ -1516,7 +1516,7 @@ namespace MelleMex
 
                                 LoadLanguageResource();
 
-                                HandleLanguageChnaged4DisplayFeatureFrame();
+                                HandleLanguageChanged4DisplayFeatureFrame();
 
                                 #endregion
                             }
@@ -1568,7 +1568,7 @@ namespace MelleMex
         {
             #region member variable(s)
 
-            string currentCuteureName = string.Empty;
+            string currentCultureName = string.Empty;
 
             #endregion
 
@@ -1576,14 +1576,14 @@ namespace MelleMex
 
             #region Get two letter ISO language name
 
-            RetrieveTwoLetterISOLanguageName(out currentCuteureName);
+            RetrieveTwoLetterISOLanguageName(out currentCultureName);
 
             #endregion
 
             // Unsupported languages keep left-to-right.
-            if (m_cultureManager != null && m_cultureManager.IsSupport(currentCuteureName))
+            if (m_cultureManager != null && m_cultureManager.IsSupport(currentCultureName))
             {
-                if (m_cultureManager.IsFlowDirectionRightToLeft(currentCuteureName))
+                if (m_cultureManager.IsFlowDirectionRightToLeft(currentCultureName))
                 {
                     #region Language direction is from right to left
 
@@ -1602,7 +1602,7 @@ namespace MelleMex
             }
         }
 
-        private void HandleLanguageChnaged4DisplayFeatureFrame()
+        private void HandleLanguageChanged4DisplayFeatureFrame()
         {
             #region member variable(s)
 
@@ -1616,10 +1616,10 @@ namespace MelleMex
             if (string.IsNullOrEmpty(retrieveTwoLetterISOLanguageName) || string.IsNullOrWhiteSpace(retrieveTwoLetterISOLanguageName)) { return; }
 
             // handle user control from changed language
-            HandleLanguageChnaged4DisplayFeatureFrame(retrieveTwoLetterISOLanguageName);
+            HandleLanguageChanged4DisplayFeatureFrame(retrieveTwoLetterISOLanguageName);
         }
 
-        private void HandleLanguageChnaged4DisplayFeatureFrame(string languageAbbreviation)
+        private void HandleLanguageChanged4DisplayFeatureFrame(string languageAbbreviation)
         {
             #region member variable(s)
 
