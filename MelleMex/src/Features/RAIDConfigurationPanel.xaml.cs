@@ -260,7 +260,7 @@ namespace MelleMex.Features
         private void CreateRAID0Button_Click(object sender, RoutedEventArgs e)
         {
             Button objControl = null;
-            bool  bSkipTo = false;
+            bool  bHasOperatingSystemDisk = false;
 
             objControl = (sender as Button);
             if (null == objControl)
@@ -275,11 +275,11 @@ namespace MelleMex.Features
             }
 
             // The loop stops at the first drive that holds the operating system. If the card has
-            // no drives, bSkipTo stays false and the confirmation dialog is shown.
+            // no drives, bHasOperatingSystemDisk stays false and the confirmation dialog is shown.
             for (int index = 0; index < this.m_raidCardManager.PhysicalDriveNumbers.Count; index++)
             {
-                bSkipTo = DiskDriveInfo.IsOperatingSystemDisk(this.m_raidCardManager.PhysicalDriveNumbers[index]);
-                if (true == bSkipTo)
+                bHasOperatingSystemDisk = DiskDriveInfo.IsOperatingSystemDisk(this.m_raidCardManager.PhysicalDriveNumbers[index]);
+                if (true == bHasOperatingSystemDisk)
                 {
                     break;
                 }
@@ -287,13 +287,13 @@ namespace MelleMex.Features
 
             // Creating the array would wipe every drive on the card. An operating-system drive
             // therefore blocks the whole action, not only that drive.
-            if (true == bSkipTo)
+            if (true == bHasOperatingSystemDisk)
             {
                 this.ShowNotAllowMessageDialog();
                 return;
             }
 
-            this.ShowAndStartCreateArrayBackgroundWorkerBackgroundWorkerMessageDialog();
+            this.ShowAndStartCreateArrayBackgroundWorkerMessageDialog();
             return;
         }
 
@@ -337,11 +337,6 @@ namespace MelleMex.Features
         /// </summary>
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            string strRAIDErrorText_Title = string.Empty;
-            string strRAIDErrorText_SubTitle = string.Empty;
-            string strRAIDErrorText_SubTitle2 = string.Empty;
-            string strRAIDErrorText_Confirm = string.Empty;
-
             RaiseDoWorkCompletedEvent();
             this.ShowContinuousProgressBar(false);
 
@@ -375,7 +370,7 @@ namespace MelleMex.Features
         /// <summary>
         /// Async dialogs using await
         /// </summary>
-        private async void ShowAndStartCreateArrayBackgroundWorkerBackgroundWorkerMessageDialog()
+        private async void ShowAndStartCreateArrayBackgroundWorkerMessageDialog()
         {
             string strHeader = string.Empty;
             string strDescription = string.Empty;
@@ -445,8 +440,8 @@ namespace MelleMex.Features
                 ColorScheme = MetroDialogColorScheme.Accented
             };
             
-            // The result is not used. The dialog only tells the user why creation was refused.
-            MessageDialogResult result = await DialogManager.ShowMessageAsync(
+            // The dialog only tells the user why creation was refused.
+            await DialogManager.ShowMessageAsync(
                 currentWindow,
                 strHeader,
                 strDescription,
@@ -492,7 +487,7 @@ namespace MelleMex.Features
 
             strDescription = string.Format("{0}", errorMessage);
 
-            MessageDialogResult result = await DialogManager.ShowMessageAsync(
+            await DialogManager.ShowMessageAsync(
                 currentWindow,
                 strHeader,
                 strDescription,

@@ -28,7 +28,7 @@ namespace MelleMex.Features
 
         private RAIDCardBase m_raidCardManager;
 
-        public DispatcherTimer m_hardwareMoniterDispatcherTimer;
+        public DispatcherTimer m_hardwareMonitorDispatcherTimer;
         /// <summary>
         /// Gets or sets a value indicating whether something has been fully loaded into the UI.
         /// </summary>        
@@ -177,37 +177,37 @@ namespace MelleMex.Features
         private void StartHardwareMonitorDispatcherTimer(bool bRegularUpdate)
         {
             // 先判斷
-            if (null == this.m_hardwareMoniterDispatcherTimer)
+            if (null == this.m_hardwareMonitorDispatcherTimer)
             {
-                this.m_hardwareMoniterDispatcherTimer = new DispatcherTimer();
-                this.m_hardwareMoniterDispatcherTimer.Tick += new EventHandler(HardwareMonitorDispatcherTimer_Tick);
+                this.m_hardwareMonitorDispatcherTimer = new DispatcherTimer();
+                this.m_hardwareMonitorDispatcherTimer.Tick += new EventHandler(HardwareMonitorDispatcherTimer_Tick);
             }
-            else if (true == this.m_hardwareMoniterDispatcherTimer.IsEnabled)
+            else if (true == this.m_hardwareMonitorDispatcherTimer.IsEnabled)
             {
-                this.m_hardwareMoniterDispatcherTimer.Stop();
+                this.m_hardwareMonitorDispatcherTimer.Stop();
             }
 
             if (false == bRegularUpdate)// 3秒內
             {
-                this.m_hardwareMoniterDispatcherTimer.Interval = TimeSpan.FromMilliseconds(VAL_QUICK_SCANTIME);
+                this.m_hardwareMonitorDispatcherTimer.Interval = TimeSpan.FromMilliseconds(VAL_QUICK_SCANTIME);
             }
             else // 一般情況
             {
-                this.m_hardwareMoniterDispatcherTimer.Interval = this.ScanTimeInterval;
+                this.m_hardwareMonitorDispatcherTimer.Interval = this.ScanTimeInterval;
             }
 
-            this.m_hardwareMoniterDispatcherTimer.Start();
+            this.m_hardwareMonitorDispatcherTimer.Start();
 
             return;
         }
 
         private void StopHardwareMonitorDispatcherTimer()
         {
-            if (null != this.m_hardwareMoniterDispatcherTimer)
+            if (null != this.m_hardwareMonitorDispatcherTimer)
             {
-                if (true == this.m_hardwareMoniterDispatcherTimer.IsEnabled)
+                if (true == this.m_hardwareMonitorDispatcherTimer.IsEnabled)
                 {
-                    this.m_hardwareMoniterDispatcherTimer.Stop();
+                    this.m_hardwareMonitorDispatcherTimer.Stop();
                 }
             }
         }
