@@ -66,7 +66,7 @@ namespace MelleMex.MetroUserControlers
             }
             else
             {
-                pcbSensorValueBox.Foreground = new SolidColorBrush(Color.FromRgb((byte)0x7D, (byte)0x7D, (byte)0x7D));
+                pcbSensorValueBox.Foreground = new SolidColorBrush(Color.FromRgb(0x7D, 0x7D, 0x7D));
                 // Both readouts share one grey brush instance.
                 ssdSensorValueBox.Foreground = pcbSensorValueBox.Foreground;
 

@@ -115,10 +115,10 @@ namespace MelleMex.MetroUserControlers
 		private void HandleOnFeatureFlagChanged(RAIDCardFeatureTypes newFeatureFlag)
 		{
 			this.configurationToggleButton.IsEnabled =
-				newFeatureFlag.HasFlag(RAIDCardFeatureTypes.Configuration) ? true : false;
+				newFeatureFlag.HasFlag(RAIDCardFeatureTypes.Configuration);
 
 			this.healthToggleButton.IsEnabled =
-				newFeatureFlag.HasFlag(RAIDCardFeatureTypes.Health) ? true : false;
+				newFeatureFlag.HasFlag(RAIDCardFeatureTypes.Health);
 		}
 
 		/// <summary>
@@ -128,10 +128,10 @@ namespace MelleMex.MetroUserControlers
 		private void HandleOnFeatureSelectionChanged(RAIDCardFeatureTypes newFeatureFlag)
 		{
 			this.configurationToggleButton.IsChecked =
-				newFeatureFlag.HasFlag(RAIDCardFeatureTypes.Configuration) ? true : false;
+				newFeatureFlag.HasFlag(RAIDCardFeatureTypes.Configuration);
 
 			this.healthToggleButton.IsChecked =
-				newFeatureFlag.HasFlag(RAIDCardFeatureTypes.Health) ? true : false;
+				newFeatureFlag.HasFlag(RAIDCardFeatureTypes.Health);
 
 			RaiseFeatureButtonClickEvent(newFeatureFlag);
 		}
@@ -192,11 +192,11 @@ namespace MelleMex.MetroUserControlers
 		private static void OnFeatureFlagChanged(DependencyObject obj,
 												 DependencyPropertyChangedEventArgs args)
 		{
-			RAIDCardFeatureMenuBar ownerUCDrive = null;
+			RAIDCardFeatureMenuBar ownerMenuBar = null;
 			RAIDCardFeatureTypes newFeatureFlag = RAIDCardFeatureTypes.None;
 
-			ownerUCDrive = obj as RAIDCardFeatureMenuBar;
-			if (ownerUCDrive == null)
+			ownerMenuBar = obj as RAIDCardFeatureMenuBar;
+			if (ownerMenuBar == null)
 			{	return;		}
 
 			newFeatureFlag = (RAIDCardFeatureTypes)args.NewValue;
@@ -206,17 +206,17 @@ namespace MelleMex.MetroUserControlers
 			if (newFeatureFlag == RAIDCardFeatureTypes.None)
 			{	return;		}
 
-			ownerUCDrive.HandleOnFeatureFlagChanged(newFeatureFlag);
+			ownerMenuBar.HandleOnFeatureFlagChanged(newFeatureFlag);
 		}
 
 		private static void OnFeatureSelectionChanged(DependencyObject obj,
 													  DependencyPropertyChangedEventArgs args)
 		{
-			RAIDCardFeatureMenuBar ownerUCDrive = null;
+			RAIDCardFeatureMenuBar ownerMenuBar = null;
 			RAIDCardFeatureTypes newFeatureFlag = RAIDCardFeatureTypes.None;
 
-			ownerUCDrive = obj as RAIDCardFeatureMenuBar;
-			if (ownerUCDrive == null)
+			ownerMenuBar = obj as RAIDCardFeatureMenuBar;
+			if (ownerMenuBar == null)
 			{	return;		}
 
 			newFeatureFlag = (RAIDCardFeatureTypes)args.NewValue;
@@ -225,7 +225,7 @@ namespace MelleMex.MetroUserControlers
 			if (newFeatureFlag == RAIDCardFeatureTypes.None)
 			{	return;		}
 
-			ownerUCDrive.HandleOnFeatureSelectionChanged(newFeatureFlag);
+			ownerMenuBar.HandleOnFeatureSelectionChanged(newFeatureFlag);
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace MelleMex.MetroUserControlers
 			DependencyProperty.Register("Unit",
 											typeof(string),
 											typeof(SensorValueBox),
-											new UIPropertyMetadata((string)"℃"));
+											new UIPropertyMetadata("℃"));
 
 		public string Unit
         {
